@@ -1,0 +1,7 @@
+namespace Seal.Slogger
+{
+    public enum ELogLevel
+    {
+        LOGLEVEL_ALWAYS,
+    }
+}
