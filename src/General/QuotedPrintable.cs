@@ -79,6 +79,7 @@ namespace Seal.General
                             {
                                 memoryStream.WriteByte(QuotedPrintable.hexChars[(b & 240) >> 4]);
                                 memoryStream.WriteByte(QuotedPrintable.hexChars[(int)(b & 15)]);
+                                memoryStream.WriteByte((byte)'=');
                                 trailingSpace = true;
                             }
                             memoryStream.WriteByte(13);

@@ -57,6 +57,7 @@ namespace Seal.STranslator
                 {
                     if (General == null && Groups.ContainsKey("General")) General = Groups["General"];
                 }
+                bRet = true;
             }
             catch
             {
@@ -82,6 +83,7 @@ namespace Seal.STranslator
                 {
                     if (General == null && Groups.ContainsKey("General")) General = Groups["General"];
                 }
+                bRet = true;
             }
             catch
             {
@@ -129,6 +131,7 @@ namespace Seal.STranslator
                 //Default General
                 if (Groups != null && Groups.ContainsKey("General")) General = Groups["General"];
                 CurrentGroup = null;
+                bRet = true;
             }
             catch
             {
