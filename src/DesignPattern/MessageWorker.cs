@@ -196,7 +196,6 @@ namespace Seal.DesignPattern
         {
             NextStep = function;
             Application.DoEvents();
-            stepContinue();
         }
 
         protected void stepContinue()
