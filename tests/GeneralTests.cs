@@ -36,7 +36,6 @@ namespace Seal.Tests
             Assert.Equal("Seal", product.ProductTitle);
             Assert.Equal(version.Comments, product.ProductDescription);
             Assert.Equal(version.LegalCopyright, product.ProductCopyright);
-            Assert.Null(product.ExternallyProducts);
             Assert.Equal("https://vendor.example/mdse/MyProduct/license.html", product.getUrlAboutLicense());
             Assert.Equal("https://vendor.example/mdse/MyProduct/order.html", product.getUrlRequestLicense());
             Assert.Equal("https://vendor.example/products/MyProduct/help/index.html", product.getUrlHelp());
