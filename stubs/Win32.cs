@@ -5,6 +5,7 @@
  */
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -18,17 +19,18 @@ namespace Seal.Stubs
 
         const int GWL_EXSTYLE = -20;
 
+        // Mono's internal XplatUI.PostMessage(IntPtr, Msg, IntPtr, IntPtr).
+        static readonly MethodInfo XplatUIPostMessage = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI")
+            .GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
+            .First(m => m.Name == "PostMessage" && m.GetParameters().Length == 4 && m.GetParameters()[0].ParameterType == typeof(IntPtr));
+
+        static readonly PropertyInfo CreateParamsProperty = typeof(Control).GetProperty("CreateParams", BindingFlags.Instance | BindingFlags.NonPublic);
+
         // Queues the message in Mono's own Windows Forms, as Windows would.
         public static int PostMessageW(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
         {
-            var xplatui = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
-            foreach (var method in xplatui.GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-            {
-                var parameters = method.GetParameters();
-                if (method.Name == "PostMessage" && parameters.Length == 4 && parameters[0].ParameterType == typeof(IntPtr))
-                    return (bool)method.Invoke(null, new object[] { hwnd, Enum.ToObject(parameters[1].ParameterType, msg), wParam, lParam }) ? 1 : 0;
-            }
-            return 0;
+            var msgType = XplatUIPostMessage.GetParameters()[1].ParameterType;
+            return (bool)XplatUIPostMessage.Invoke(null, new object[] { hwnd, Enum.ToObject(msgType, msg), wParam, lParam }) ? 1 : 0;
         }
 
         // Calls back for every descendant of the window until the callback answers false.
@@ -58,7 +60,7 @@ namespace Seal.Stubs
             var control = Control.FromHandle(hwnd);
             if (control == null || index != GWL_EXSTYLE)
                 return IntPtr.Zero;
-            var createParams = (CreateParams)typeof(Control).GetProperty("CreateParams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(control, null);
+            var createParams = (CreateParams)CreateParamsProperty.GetValue(control, null);
             return new IntPtr(createParams.ExStyle);
         }
 

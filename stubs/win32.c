@@ -16,9 +16,12 @@ extern void *mono_object_unbox(void *obj);
 
 static void *invoke(const char *name, int param_count, void **params)
 {
-	int status = 0;
-	void *assembly = mono_assembly_load_with_partial_name("Seal.Stubs", &status);
-	void *klass = assembly ? mono_class_from_name(mono_assembly_get_image(assembly), "Seal.Stubs", "Win32") : 0;
+	static void *klass;
+	if (!klass) {
+		int status = 0;
+		void *assembly = mono_assembly_load_with_partial_name("Seal.Stubs", &status);
+		klass = assembly ? mono_class_from_name(mono_assembly_get_image(assembly), "Seal.Stubs", "Win32") : 0;
+	}
 	void *method = klass ? mono_class_get_method_from_name(klass, name, param_count) : 0;
 	void *result = method ? mono_runtime_invoke(method, 0, params, 0) : 0;
 	return result ? mono_object_unbox(result) : 0;
