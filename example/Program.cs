@@ -17,15 +17,13 @@ namespace Seal.Example
         {
             var file = Path.Combine(Path.GetTempPath(), "seal-example.log");
             var log = new SscLogFileAdapter(file);
-            log.put("Example started with " + args.Length + " arguments");
             foreach (var arg in args)
                 log.put(arg);
 
             Console.WriteLine("Last lines of " + file + ":");
-            // tail_lines counts the newline that ends the last line, hence one more.
             var cache = new List<string>();
             long top = 0;
-            if (log.tail_lines(args.Length + 1, cache, -1, ref top))
+            if (log.tail_lines(args.Length, cache, -1, ref top))
                 cache.ForEach(Console.WriteLine);
 
             foreach (var arg in args)

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Seal.Scoal;
 using Xunit;
@@ -80,6 +82,32 @@ namespace Seal.Tests
                 list.Columns[0].Width = 1000;
                 list.AdjustLastColumnWidth();
                 Assert.Equal(list.ClientSize.Width - 370, list.Columns[3].Width);
+            }
+        }
+
+        [Fact]
+        public void SsListView_PassesMouseMoveOnlyWhileLeftButtonIsDown()
+        {
+            using (var form = new Form())
+            {
+                var list = ShownListView(form, new SsListView());
+                int moves = 0;
+                list.MouseMove += (s, e) => moves++;
+                var mouseState = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
+                var wndProc = typeof(SsListView).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+                Action move = () => wndProc.Invoke(list, new object[] { Message.Create(list.Handle, 0x0200, IntPtr.Zero, (IntPtr)0x00050005) });
+                try
+                {
+                    mouseState.SetValue(null, MouseButtons.Left);
+                    move();
+                    Assert.Equal(1, moves);
+                }
+                finally
+                {
+                    mouseState.SetValue(null, MouseButtons.None);
+                }
+                move();
+                Assert.Equal(1, moves);
             }
         }
 

@@ -33,10 +33,18 @@ namespace Seal.Tests
             var cache = new List<string>();
             long top = 0;
             Assert.True(log.tail_lines(2, cache, -1, ref top));
-            Assert.Equal(new[] { lines[2], "" }, cache);
+            Assert.Equal(new[] { lines[1], lines[2], "" }, cache);
             cache.Clear();
             Assert.True(log.tail_lines(2, cache, top, ref top));
-            Assert.Equal(new[] { lines[1], "" }, cache);
+            Assert.Equal(new[] { lines[0], "" }, cache);
+            Assert.Equal(0, top);
+            cache.Clear();
+            Assert.True(log.tail_lines(1, cache, -1, ref top));
+            Assert.Equal(new[] { lines[2], "" }, cache);
+            cache.Clear();
+            Assert.True(log.tail_lines(9, cache, -1, ref top));
+            Assert.Equal(lines.Concat(new[] { "" }), cache);
+            Assert.False(log.tail_lines(1, cache, 0, ref top));
         }
 
         [Fact]

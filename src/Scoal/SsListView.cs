@@ -121,6 +121,7 @@ namespace Seal.Scoal
                         {
                             return;
                         }
+                        base.WndProc(ref msg);
                         break;
                     default:
                         base.WndProc(ref msg);

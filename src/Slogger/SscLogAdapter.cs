@@ -221,7 +221,8 @@ namespace Seal.Slogger
                     for (var i = size - 1; 0 <= i; i--)
                     {
                         byte b = buff[i];
-                        if (b == '\n')
+                        // The newline just before offset ends the block's last line and starts none.
+                        if (b == '\n' && work_start + i != offset - 1)
                         {
                             if (++line_cnt == lines)    // found
                             {
@@ -236,9 +237,11 @@ namespace Seal.Slogger
                 }
 
                 // Converts the in-chunk index to an absolute position, the first byte of the
-                // oldest line to return; -1 means not found or an error.
+                // oldest line to return; with fewer lines than asked the oldest starts at byte 0.
                 if(0 < start)
                     ret = work_start + start;
+                else if (line_cnt < lines)
+                    ret = 0;
             }
             catch (Exception e)
             {
