@@ -10,15 +10,12 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Seal.General;
+using Seal.Scoal;
 
 namespace Seal.Stubs
 {
     public static class Win32
     {
-        delegate bool EnumWindowsProc(IntPtr hWnd, IntPtr lParam);
-
-        const int GWL_EXSTYLE = -20;
-
         // Mono's internal XplatUI.PostMessage(IntPtr, Msg, IntPtr, IntPtr).
         static readonly MethodInfo XplatUIPostMessage = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI")
             .GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
@@ -36,7 +33,7 @@ namespace Seal.Stubs
         // Calls back for every descendant of the window until the callback answers false.
         public static bool EnumChildWindows(IntPtr hwnd, IntPtr callback, IntPtr lParam)
         {
-            var proc = Marshal.GetDelegateForFunctionPointer(callback, typeof(EnumWindowsProc));
+            var proc = Marshal.GetDelegateForFunctionPointer(callback, typeof(NativeWin32.EnumWindowsProc));
             var parent = Control.FromHandle(hwnd);
             if (parent != null)
                 enumerate(parent, proc, lParam);
@@ -58,7 +55,7 @@ namespace Seal.Stubs
         public static IntPtr GetWindowLongPtrW(IntPtr hwnd, int index)
         {
             var control = Control.FromHandle(hwnd);
-            if (control == null || index != GWL_EXSTYLE)
+            if (control == null || index != (int)WindowsStyle.GWL_EXSTYLE)
                 return IntPtr.Zero;
             var createParams = (CreateParams)CreateParamsProperty.GetValue(control, null);
             return new IntPtr(createParams.ExStyle);
