@@ -47,6 +47,10 @@ namespace Seal.Tests
             Assert.False(loaded.Read());
             Assert.NotEmpty(loaded.ErrorMessage);
             Assert.Equal(2, loaded.Records.Length);
+
+            var missing = new SerializeFile<Record>(file + ".none");
+            Assert.False(missing.Read());
+            Assert.NotEmpty(missing.ErrorMessage);
         }
 
         class Box : ICloneable

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Seal.Slogger;
 using Xunit;
 
@@ -82,6 +83,16 @@ namespace Seal.Tests
             Assert.True(lines.Length < 20);
             Assert.Subset(written, new HashSet<string>(lines));
             Assert.EndsWith(" line 29", lines.Last());
+
+            // Two threads share the open writer while it is cut down.
+            Assert.True(log.open());
+            var fails = 0;
+            ThreadStart putMany = () => { for (int i = 0; i < 300; i++) if (!log.put("line " + i)) Interlocked.Increment(ref fails); };
+            var one = new Thread(putMany);
+            var two = new Thread(putMany);
+            one.Start(); two.Start(); one.Join(); two.Join();
+            log.close();
+            Assert.Equal(0, fails);
         }
 
         [Fact]
@@ -92,6 +103,8 @@ namespace Seal.Tests
             Assert.Null(log.lastLine());
             log.put("one");
             log.put("two");
+            long top = 0;
+            Assert.True(log.tail_lines(1, null, -1, ref top));
 
             var last = log.getLines().Last();
             Assert.EndsWith(" two", last);

@@ -61,10 +61,13 @@ namespace Seal.Tests
                 var check = new CheckBox { Text = "Open" };
                 group.Controls.Add(check);
                 var combo = new ComboBox();
-                combo.Items.AddRange(new object[] { "Open", "Other" });
+                combo.Items.AddRange(new object[] { "Open", "Other", 5 });
+                combo.SelectedIndex = 1;
+                var bound = new ComboBox { DataSource = new[] { "Open" } };
                 var list = new ListView();
                 list.Columns.Add("Name");
-                form.Controls.AddRange(new Control[] { menu, group, combo, list });
+                form.Controls.AddRange(new Control[] { menu, group, combo, bound, list });
+                form.Show();
 
                 translator.beginGroup("MainForm");
                 translator.tr_controls(form);
@@ -75,7 +78,9 @@ namespace Seal.Tests
                 Assert.Equal("Fermer", file.DropDownItems[0].Text);
                 Assert.Equal("Nom", group.Text);
                 Assert.Equal("Ouvrir", check.Text);
-                Assert.Equal(new object[] { "Ouvrir", "Other" }, new object[] { combo.Items[0], combo.Items[1] });
+                Assert.Equal(new object[] { "Ouvrir", "Other", 5 }, new object[] { combo.Items[0], combo.Items[1], combo.Items[2] });
+                Assert.Equal(1, combo.SelectedIndex);
+                Assert.Equal("Open", bound.Items[0]);
                 Assert.Equal("Nom", list.Columns[0].Text);
             }
         }

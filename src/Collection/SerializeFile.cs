@@ -27,20 +27,20 @@ namespace Seal.Collection
 		public virtual bool Read()
 		{
 			bool success = false;
-			using (FileStream stream = File.Open(FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+			try
 			{
-				try
+				using (FileStream stream = File.Open(FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
 				{
 					DataContractSerializer serializer = new DataContractSerializer(typeof(T[]));
 					// On failure Records keeps its previous value and the method returns false.
 					Records = (T[])serializer.ReadObject(stream);
 					success = true;
 				}
-				catch (Exception e)
-				{
-					success = false;
-					ErrorMessage = e.Message;
-				}
+			}
+			catch (Exception e)
+			{
+				success = false;
+				ErrorMessage = e.Message;
 			}
 			return success;
 		}
@@ -51,19 +51,19 @@ namespace Seal.Collection
 			// Records is set from the list before writing, so it holds these records even if
 			// writing fails, and FileMode.Create empties any existing file first.
 			Records = records.ToArray();
-			using (FileStream stream = File.Open(FileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
+			try
 			{
-				try
+				using (FileStream stream = File.Open(FileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
 				{
 					DataContractSerializer serializer = new DataContractSerializer(typeof(T[]));
 					serializer.WriteObject(stream, Records);
 					success = true;
 				}
-				catch (Exception e)
-				{
-					success = false;
-					ErrorMessage = e.Message;
-				}
+			}
+			catch (Exception e)
+			{
+				success = false;
+				ErrorMessage = e.Message;
 			}
 			return success;
 		}

@@ -35,6 +35,7 @@ namespace Seal.General
                 throw new ArgumentNullException("encoding");
             }
 
+            QuotedPrintable.ErrorMessage = null;
             string str = null;
             try
             {
@@ -142,11 +143,12 @@ namespace Seal.General
                 throw new ArgumentNullException("encoding");
             }
 
+            QuotedPrintable.ErrorMessage = null;
             string str = null;
             try
             {
                 byte[] bytes = QuotedPrintable.decode(quotedString, false);
-                str = encoding.GetString(bytes);
+                str = (bytes != null) ? encoding.GetString(bytes) : null;
             }
             catch (Exception ex)
             {

@@ -26,7 +26,7 @@ namespace Seal.General
         public const uint SEE_MASK_NOZONECHECKS = 0x800000;
         public const uint SEE_MASK_WAITFORINPUTIDLE = 0x2000000;
         public const uint SEE_MASK_FLAG_LOG_USAGE = 0x4000000;
-        public const uint SEE_MASK_FLAG_HINST_IS_SITE = 0x1;
+        public const uint SEE_MASK_FLAG_HINST_IS_SITE = 0x8000000;
 
         public const uint SW_HIDE = 0x0;
         public const uint SW_SHOWNORMAL = 0x1;

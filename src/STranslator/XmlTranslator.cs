@@ -441,17 +441,21 @@ namespace Seal.STranslator
         public void tr_ComboBox(ComboBox ctl)
         {
             ctl.Text = tr(ctl.Text);
-            List<string> items = new List<string>();
-            foreach (string nativetext in ctl.Items)
+            // Items of a bound combo box come from its DataSource and can't be replaced.
+            if (ctl.DataSource != null) return;
+            int selected = ctl.SelectedIndex;
+            List<object> items = new List<object>();
+            foreach (object nativetext in ctl.Items)
             {
-                string nit = tr(nativetext);
+                object nit = nativetext is string ? tr((string)nativetext) : nativetext;
                 items.Add(nit);
             }
             ctl.Items.Clear();
-            foreach (string traslated in items)
+            foreach (object traslated in items)
             {
                 ctl.Items.Add(traslated);
             }
+            ctl.SelectedIndex = selected;
         }
 
         public void tr_GroupBox(GroupBox ctl)

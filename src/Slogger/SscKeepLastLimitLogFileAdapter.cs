@@ -48,7 +48,7 @@ namespace Seal.Slogger
             try
             {
                 string newline = e.Message;
-                if (!string.IsNullOrEmpty(newline))
+                if (!string.IsNullOrEmpty(newline) && newline != ReadNotice)
                 {
                     writeLastLine(newline);
                     LastLine = newline;

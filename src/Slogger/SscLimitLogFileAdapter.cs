@@ -66,8 +66,12 @@ namespace Seal.Slogger
                         }
                     }
 
-                    File.Delete(Filename);
-                    File.Move(filename, Filename);
+                    // A failed copy keeps the original log rather than a partial one.
+                    if (bRet)
+                    {
+                        File.Delete(Filename);
+                        File.Move(filename, Filename);
+                    }
 
                     Writer = File.Exists(Filename) ? File.AppendText(Filename) : File.CreateText(Filename);
                 }
@@ -91,7 +95,18 @@ namespace Seal.Slogger
                 {
                     open();
                 }
-                check_size();
+                // Under the mutex, so no other thread writes while the writer is swapped.
+                if (wait(null))
+                {
+                    try
+                    {
+                        check_size();
+                    }
+                    finally
+                    {
+                        release();
+                    }
+                }
                 bRet = base.put(msg, lebel, callerMemberName, callerFilePath, callerLineNumber);
             }
             catch

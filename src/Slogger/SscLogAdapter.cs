@@ -20,12 +20,14 @@ namespace Seal.Slogger
         public delegate void OnLockedFileHandler(object sender, LogPutEventArgs e);
 
         /// <summary>
-        /// Raised by wait only after the mutex has been acquired, carrying the pending log line or
-        /// the read notice, so handlers run while the mutex is held.
+        /// Raised by wait only after the mutex has been acquired, carrying the pending log line, the
+        /// read notice or null, so handlers run while the mutex is held.
         /// </summary>
         protected event OnLockedFileHandler OnLockedFile;
 
         protected string Filename;
+        /// <summary>The message tail_lines hands to wait; it is no log line.</summary>
+        protected const string ReadNotice = "Waiting to read";
         public abstract bool open();
         public abstract void close();
 
@@ -131,7 +133,7 @@ namespace Seal.Slogger
 
             try
             {
-                if (wait("Waiting to read"))
+                if (wait(ReadNotice))
                 {
                     try
                     {
@@ -296,7 +298,7 @@ namespace Seal.Slogger
         /// </summary>
         public IEnumerable<string> ReadLines()
         {
-            using (var reader = new StreamReader(Filename, System.Text.Encoding.UTF8, true))
+            using (var reader = new StreamReader(new FileStream(Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), System.Text.Encoding.UTF8, true))
             {
                 while (reader.Peek() > -1)
                 {

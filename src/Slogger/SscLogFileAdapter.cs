@@ -26,8 +26,7 @@ namespace Seal.Slogger
             Writer = null;
             try
             {
-                // Any failure leaves Writer null and Opened false, which put treats as nothing to
-                // write.
+                // Any failure leaves Writer null and Opened false, which put reports as a failure.
                 Writer = File.Exists(Filename) ? File.AppendText(Filename) : File.CreateText(Filename);
             }
             catch
@@ -144,6 +143,8 @@ namespace Seal.Slogger
                     release();
                 }
             }
+            else
+                ret = false;
 
             if(local_open)
                 close();
