@@ -67,57 +67,56 @@ namespace Seal.General
             {
                 try
                 {
-                    int num = 0;
-                    byte[] array = quoteBytes;
-                    for (int i = 0; i < array.Length; i++)
+                    int lineLength = 0;
+                    for (int i = 0; i < quoteBytes.Length; i++)
                     {
-                        byte b = array[i];
-                        if (!quoteHeader && 73 < num)
+                        byte b = quoteBytes[i];
+                        if (!quoteHeader && 73 < lineLength)
                         {
                             bool trailingSpace = false;
                             memoryStream.WriteByte((byte)'=');
                             if (b == 9 || b == 32)
                             {
                                 memoryStream.WriteByte(QuotedPrintable.hexChars[(b & 240) >> 4]);
-                                memoryStream.WriteByte(QuotedPrintable.hexChars[(int)(b & 15)]);
+                                memoryStream.WriteByte(QuotedPrintable.hexChars[b & 15]);
                                 memoryStream.WriteByte((byte)'=');
                                 trailingSpace = true;
                             }
                             memoryStream.WriteByte(13);
                             memoryStream.WriteByte(10);
-                            num = 0;
+                            lineLength = 0;
                             if (trailingSpace)
                             {
                                 continue;
                             }
                         }
-                        bool flag;
+                        bool quote;
                         if (b != 9 && b != 32 && b != 63 && b != 95)
                         {
                             if (b != 61)
                             {
-                                flag = (b < 33 || 127 < b);
+                                quote = (b < 33 || 127 < b);
                             }
                             else
                             {
-                                flag = true;
+                                quote = true;
                             }
                         }
                         else
                         {
-                            flag = quoteHeader;
+                            quote = quoteHeader;
                         }
-                        if (flag)
+                        if (quote)
                         {
                             memoryStream.WriteByte((byte)'=');
                             memoryStream.WriteByte(QuotedPrintable.hexChars[(b & 240) >> 4]);
-                            memoryStream.WriteByte(QuotedPrintable.hexChars[(int)(b & 15)]);
-                            num += 3;
+                            memoryStream.WriteByte(QuotedPrintable.hexChars[b & 15]);
+                            lineLength += 3;
                         }
                         else
                         {
                             memoryStream.WriteByte(b);
-                            num++;
+                            lineLength++;
                         }
                     }
                     str = Encoding.ASCII.GetString(memoryStream.ToArray());
@@ -173,17 +172,16 @@ namespace Seal.General
             {
                 try
                 {
-                    byte[] array = new byte[3];
-                    int num = 0;
-                    char[] array2 = quotedString.ToCharArray();
-                    for (int i = 0; i < array2.Length; i++)
+                    byte[] escape = new byte[3];
+                    int escapeLength = 0;
+                    for (int i = 0; i < quotedString.Length; i++)
                     {
-                        byte b = (byte)array2[i];
-                        if (num == 0)
+                        byte b = (byte)quotedString[i];
+                        if (escapeLength == 0)
                         {
                             if (b == 61)
                             {
-                                array[num++] = b;
+                                escape[escapeLength++] = b;
                             }
                             else
                             {
@@ -199,50 +197,50 @@ namespace Seal.General
                         }
                         else
                         {
-                            array[num++] = b;
+                            escape[escapeLength++] = b;
                         }
-                        if (num == 3)
+                        if (escapeLength == 3)
                         {
-                            if (array[1] == 13 && array[2] == 10)
+                            if (escape[1] == 13 && escape[2] == 10)
                             {
-                                num = 0;
+                                escapeLength = 0;
                             }
                             else
                             {
                                 // CR,LFのどちらかしか含まれていなかった場合
-                                if (array[1] == 13 || array[1] == 10)
+                                if (escape[1] == 13 || escape[1] == 10)
                                 {
-                                    if (array[2] == 61)
+                                    if (escape[2] == 61)
                                     {
-                                        num = 1;
+                                        escapeLength = 1;
                                     }
                                     else
                                     {
-                                        memoryStream.WriteByte(array[2]);
-                                        num = 0;
+                                        memoryStream.WriteByte(escape[2]);
+                                        escapeLength = 0;
                                     }
                                 }
                                 else
                                 {
-                                    byte b2 = 0;
+                                    byte decoded = 0;
                                     for (int j = 1; j < 3; j++)
                                     {
-                                        b2 = (byte)((int)b2 << 4);
-                                        if (48 <= array[j] && array[j] <= 57)
+                                        decoded = (byte)(decoded << 4);
+                                        if (48 <= escape[j] && escape[j] <= 57)
                                         {
-                                            b2 |= (byte)(array[j] - 48);
+                                            decoded |= (byte)(escape[j] - 48);
                                         }
                                         else
                                         {
-                                            if (65 <= array[j] && array[j] <= 70)
+                                            if (65 <= escape[j] && escape[j] <= 70)
                                             {
-                                                b2 |= (byte)(array[j] - 55);
+                                                decoded |= (byte)(escape[j] - 55);
                                             }
                                             else
                                             {
-                                                if (97 <= array[j] && array[j] <= 102)
+                                                if (97 <= escape[j] && escape[j] <= 102)
                                                 {
-                                                    b2 |= (byte)(array[j] - 87);
+                                                    decoded |= (byte)(escape[j] - 87);
                                                 }
                                                 else
                                                 {
@@ -251,8 +249,8 @@ namespace Seal.General
                                             }
                                         }
                                     }
-                                    memoryStream.WriteByte(b2);
-                                    num = 0;
+                                    memoryStream.WriteByte(decoded);
+                                    escapeLength = 0;
                                 }
                             }
                         }
