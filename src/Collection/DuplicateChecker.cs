@@ -8,7 +8,7 @@ namespace Seal.Collection
 {
 	public class DuplicateChecker
 	{
-		private const bool ArrowNullData = true; // 빈 데이터 추가 허용
+		private const bool AllowNullData = true; // 빈 데이터 추가 허용
 		private List<string> List;
 
 		public DuplicateChecker()
@@ -18,10 +18,10 @@ namespace Seal.Collection
 
 		public bool Add(string data)
 		{
-			// Null or empty input is never stored, and the call returns the ArrowNullData value.
+			// Null or empty input is never stored, and the call returns the AllowNullData value.
 			if (string.IsNullOrEmpty(data))
 			{
-				return ArrowNullData;
+				return AllowNullData;
 			}
 
 			if (!Exists(data))
