@@ -32,8 +32,6 @@ namespace Seal.Scoal
 
         private bool windowChecker(IntPtr hWnd, IntPtr lParam)
         {
-            var gw = NativeWin32.GetWindowLongPtr(hWnd, (int)WindowsStyle.GWL_EXSTYLE);
-
             if(isDropAccepted(hWnd) && !Handles.Contains(hWnd))
                 Handles.Add(hWnd);
 
