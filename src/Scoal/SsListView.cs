@@ -33,7 +33,7 @@ namespace Seal.Scoal
             this.DoubleBuffered = value;
         }
 
-        #region Apiප්‍රකාශය
+        #region Api declarations
 
         /// <summary>
         /// NMHDR
