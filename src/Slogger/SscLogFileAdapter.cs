@@ -80,8 +80,8 @@ namespace Seal.Slogger
             try
             {
                 // Reads the whole file only to count lines; a missing or unreadable file yields 0.
-                var info = File.ReadAllLines(Filename, System.Text.Encoding.GetEncoding("UTF-8"));
-                return info.Length;
+                var lines = File.ReadAllLines(Filename, System.Text.Encoding.GetEncoding("UTF-8"));
+                return lines.Length;
             }
             catch
             {
@@ -108,10 +108,10 @@ namespace Seal.Slogger
         {
             // Takes the frame four levels up; its file name and line exist only with debug
             // symbols, otherwise they come back null and 0.
-            var method = new System.Diagnostics.StackFrame(4, true);
-            var file = method.GetFileName();
+            var frame = new System.Diagnostics.StackFrame(4, true);
+            var file = frame.GetFileName();
             filename = System.IO.Path.GetFileName(file);
-            line = method.GetFileLineNumber();
+            line = frame.GetFileLineNumber();
         }
 
         public override bool put(string msg, ELogLevel lebel = ELogLevel.LOGLEVEL_ALWAYS, string callerMemberName = "", string callerFilePath = "", int callerLineNumber = 0)
