@@ -447,8 +447,7 @@ namespace Seal.STranslator
             List<object> items = new List<object>();
             foreach (object nativetext in ctl.Items)
             {
-                object nit = nativetext is string ? tr((string)nativetext) : nativetext;
-                items.Add(nit);
+                items.Add(nativetext is string ? tr((string)nativetext) : nativetext);
             }
             ctl.Items.Clear();
             foreach (object traslated in items)
